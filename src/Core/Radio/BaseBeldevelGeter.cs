@@ -38,7 +38,7 @@ namespace DorteRa.Core.Radio
         /// Frequencies are in Hz. AM entries are kHz times 1000, for example 954000. FM entries are
         /// MHz times 1,000,000, for example 80000000 for 80.0 MHz.
         /// </summary>
-        static BeldevelStation[] _stations = new[] { 
+        internal static BeldevelStation[] _stations = new[] { 
             new BeldevelStation(){
              Freq=558000,
               Name="ラジオ関西",

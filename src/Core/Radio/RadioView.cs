@@ -2136,9 +2136,9 @@ namespace DorteRa.Core.Radio
             {
                 // Each getter type gets its own station identifier. The numeric one is zero-padded
                 // to four digits, so 54 is stored as "0054".
-                this.Option[typeof(lorbeTro.Plugins.NikkanSportsProgramGeter.NikkanSportsProgramGeterPlugin).GUID] = nikkanID.ToString("0000");
-                this.Option[typeof(lorbeTro.Plugins.BeldevelManProgramGeter.BeldevelProgramGeterPlugin).GUID] = beldevelID;
-                this.Option[typeof(lorbeTro.Plugins.BeldevelMusicProgramGeter.BeldevelMusicProgramGeterPlugin).GUID] = beldevelID;
+                this.Option[typeof(NikkanSportsProgramGeterPlugin).GUID] = nikkanID.ToString("0000");
+                this.Option[typeof(BeldevelProgramGeterPlugin).GUID] = beldevelID;
+                this.Option[typeof(BeldevelMusicProgramGeterPlugin).GUID] = beldevelID;
             }
 
             public override string ToString()
