@@ -16,7 +16,7 @@ python3 -c 'import socket, sys, time
 for _ in range(50):
     try: socket.create_connection(("127.0.0.1", int(sys.argv[1]))); break
     except OSError: time.sleep(0.1)' "$port"
-export http_proxy="http://127.0.0.1:$port" FEEDS_DATA="$work/feeds.json" TZ=Asia/Tokyo
+export http_proxy="http://127.0.0.1:$port" FEEDS_DATA="$work/feeds.json" TZ=Asia/Tokyo LANG=C.UTF-8
 status=0
 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
     tests/DorteRa.Tests/bin/Debug/net48/DorteRa.Tests.dll -noappdomain -xml "$work/results.xml" || status=$?
