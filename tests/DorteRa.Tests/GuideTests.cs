@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -53,6 +54,47 @@ namespace DorteRa.Tests
                 window.RadioViewModeMenuItems.RemoveAt(window.SelectedRadioViewModeMenuItemIndex);
                 Assert.Same(window.RadioViewModeMenuItems[0].Getter, window.RadioView.RadioProgramGeter);
                 Assert.Equal(PluginAttribute.GetPluginTitle(window.RadioViewModeMenuItems[0].Getter.GetType()) + "表", mode.Text);
+            }
+        }
+
+        [Fact]
+        public void ReplacedStationGetsItsListingAndTheOldOneIsLetGo()
+        {
+            using (var form = new Form())
+            {
+                var view = new RadioView { Dock = DockStyle.Fill, RadioProgramGeter = new BeldevelProgramGeterPlugin(), ViewDateTime = new DateTime(2026, 3, 1, 10, 0, 0) };
+                form.Controls.Add(view);
+                form.Show();
+                var stations = RadioView.BeldevelRadioStation.ToArray();
+                foreach (var i in new[] { 0, 2, 3 })
+                {
+                    view.Stations.Add(stations[i]);
+                }
+                var old = view.Stations[1];
+                view.Stations[1] = stations[1];
+                Assert.Same(stations[1], view.Stations[1]);
+
+                // The pointer rests on the second column at 10:30, where the test data holds 昼の番組.
+                var point = view.Controls[0].PointToScreen(new Point(view.ItemWidth + 10, view.ItemHeight / 2));
+                string Hover(string other)
+                {
+                    var until = DateTime.Now.AddSeconds(10);
+                    while (DateTime.Now < until && (view.MouseItem == null || view.MouseItem.Title == other))
+                    {
+                        Cursor.Position = point + new Size(DateTime.Now.Millisecond % 2, 0);
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                    return view.MouseItem?.Title;
+                }
+                Assert.Equal("昼の番組", Hover(null));
+
+                // Only the new station's options reload its column: the old one's are unhooked.
+                old.Option[typeof(BeldevelProgramGeterPlugin).GUID] = "";
+                Application.DoEvents();
+                Assert.Equal("昼の番組", view.MouseItem.Title);
+                stations[1].Option[typeof(BeldevelProgramGeterPlugin).GUID] = "";
+                Assert.Equal("Mufiについての設定が未設定です。", Hover("昼の番組"));
             }
         }
 

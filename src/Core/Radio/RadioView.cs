@@ -206,12 +206,12 @@ namespace DorteRa.Core.Radio
                 case ListChangedType.ItemChanged:
                     {
                         // A null descriptor means the item was replaced, so the old instance is
-                        // unhooked and dropped from the dictionary.
+                        // unhooked and dropped from the dictionary, and the new one is registered
+                        // as an added station.
                         if (e.PropertyDescriptor == null)
                         {
                             this.RemoveRadioStation(e.OldItem);
-                            this.UpdateStations();
-
+                            goto case ListChangedType.ItemAdded;
                         }
                         else if (e.PropertyDescriptor.Name == "Title" ||
                                  e.PropertyDescriptor.Name == "Freq" ||
