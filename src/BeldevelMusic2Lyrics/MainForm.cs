@@ -97,6 +97,8 @@ namespace BeldevelMusic2Lyrics
 		private void button_Save_Click(object sender, EventArgs e)
 		{
 			try{
+				if(string.IsNullOrEmpty(this.OutputPath))
+					throw new ApplicationException("出力先が指定されていません。");
 				textBox_Lyrics.Text = SaveLyrics(this.OutputPath, this.BeginTime, this.EndTime, this.StationId);
 			}catch(ApplicationException ex){
 				MessageBox.Show(ex.Message, "出力失敗", MessageBoxButtons.OK, MessageBoxIcon.Error);
