@@ -135,7 +135,10 @@ namespace BeldevelMusic2Lyrics
 								i += 1;
 								// -input sets the start time and output name only when no earlier
 								// option set them, so -begin or -output placed before -input wins,
-								// while -begin after -input overwrites the creation time.
+								// while -begin after -input overwrites the creation time. A missing
+								// file is refused, as it has no creation time to give.
+								if(begin == DateTime.MinValue && !System.IO.File.Exists(args[i]))
+									throw new System.IO.FileNotFoundException("入力ファイルが見つかりません。", args[i]);
 								if(begin == DateTime.MinValue)
 									begin = System.IO.File.GetCreationTime(args[i]);
 								if(string.IsNullOrEmpty(outputPath))
@@ -153,6 +156,9 @@ namespace BeldevelMusic2Lyrics
 								Console.WriteLine("inputオプションの表記が不正です。\r\n{0}", e.Message);
 								return;
 							}catch(NotSupportedException e){
+								Console.WriteLine("inputオプションの表記が不正です。\r\n{0}", e.Message);
+								return;
+							}catch(System.IO.FileNotFoundException e){
 								Console.WriteLine("inputオプションの表記が不正です。\r\n{0}", e.Message);
 								return;
 							}

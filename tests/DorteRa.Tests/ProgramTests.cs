@@ -67,6 +67,7 @@ namespace DorteRa.Tests
             Assert.Contains("出力先が指定されていません。", Run("-station", "TBS-RADIO", "-beginnow", "-length", "1:00:00"));
             Assert.Contains("取得範囲が24時間以上で広すぎます。", Run("-station", "TBS-RADIO", "-beginnow", "-length", "24:00:00", "-output", "o"));
             Assert.Contains("lengthオプションの表記が不正です。", Run("-length", "x"));
+            Assert.Contains("入力ファイルが見つかりません。", Run("-station", "TBS-RADIO", "-input", "nosuch.wav", "-length", "1:00:00"));
             Assert.Contains("出力失敗", Run("-station", "NOWHERE", "-begin", "2026/03/01 23:45", "-length", "1:00:00", "-output", "o"));
         }
 
