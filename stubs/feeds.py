@@ -8,8 +8,8 @@ Serves on 127.0.0.1:PORT. Programs reach it as their HTTP proxy (http_proxy=http
 so each request line holds the service's absolute URL. DATA.json is read afresh on every request:
   {"onair":    {"<id>":   [{"title", "artist", "url", "begin": "yyyy-MM-dd HH:mm:ss", "end"}]},
    "programs": {"<id>":   [{"title", "comment", "url", "dow", "begin": "HHMM", "end": "HHMM", "ymd"?}]},
-   "nikkan":   {"<code>": [{"title", "url", "begin": "yyyy-MM-dd HH:mm:ss", "end"}]}}
-Times are Japan time. A station the data does not hold answers 404.
+   "nikkan":   {"<code>": [{"title", "url", "begin": "yyyy-MM-dd HH:mm:ss", "end", "utc"?}]}}
+Times are Japan time; a Nikkan Sports program with "utc": true is sent in UTC form (a trailing Z). A station the data does not hold answers 404.
 """
 import html
 import json
@@ -79,11 +79,15 @@ def nikkan_ical(programs, day):
         begin, end = parse_time(program["begin"]), parse_time(program["end"])
         if begin.strftime("%Y%m%d") != day:
             continue
+        if program.get("utc"):
+            stamp = lambda t: (t - timedelta(hours=9)).strftime(":%Y%m%dT%H%M%SZ")
+        else:
+            stamp = lambda t: t.strftime(";TZID=Asia/Tokyo:%Y%m%dT%H%M%S")
         lines += ["BEGIN:VEVENT",
                   "SUMMARY:" + program["title"],
                   "DESCRIPTION:" + program["url"],
-                  "DTSTART;TZID=Asia/Tokyo:" + begin.strftime("%Y%m%dT%H%M%S"),
-                  "DTEND;TZID=Asia/Tokyo:" + end.strftime("%Y%m%dT%H%M%S"),
+                  "DTSTART" + stamp(begin),
+                  "DTEND" + stamp(end),
                   "END:VEVENT"]
     lines.append("END:VCALENDAR")
     return "\r\n".join(lines) + "\r\n"

@@ -33,7 +33,8 @@ namespace DorteRa.Tests
             Assert.Equal(new[] { "昼の番組", "夜の番組", "特別番組" }, programs.Select(p => p.Title));
             Assert.Equal(Day.AddHours(17), programs[1].Begin);
             Assert.Equal(Day.AddDays(1).AddHours(5), programs[1].End);
-            Assert.Equal(Day.AddHours(20), programs[2].Begin);
+            Assert.Equal(Day.AddHours(23), programs[2].Begin);
+            Assert.Equal(Day.AddDays(1).AddHours(1), programs[2].End);
             Assert.Equal("一日限り", programs[2].Comment);
             Assert.Equal("http://www.tbs.co.jp/radio/special/", programs[2].URL);
             Assert.DoesNotContain("特別番組", plugin.GetPrograms("TBS-RADIO", Day.AddDays(7)).Select(p => p.Title));
@@ -48,6 +49,7 @@ namespace DorteRa.Tests
 
             Assert.Equal(new[] { "森本毅郎・スタンバイ!", "ジェーン・スー　生活は踊る" }, programs.Select(p => p.Title));
             Assert.Equal("http://www.tbs.co.jp/radio/odoru/", programs[1].URL);
+            // This program comes in UTC form, with a trailing Z.
             Assert.Equal(Day.AddHours(23), programs[1].Begin);
             Assert.Equal(Day.AddDays(1).AddHours(1), programs[1].End);
             Assert.Throws<RadioProgramGeterException>(() => plugin.GetPrograms("9999", Day));

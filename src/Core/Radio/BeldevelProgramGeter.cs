@@ -114,9 +114,11 @@ namespace DorteRa.Core.Radio
                                             int end_h = int.Parse(endHHMM.Substring(0, 2));
                                             int end_m = int.Parse(endHHMM.Substring(2, 2));
                                             currentProgram.End = dow.Date;
-                                            // An end time past midnight is not rolled to the next
-                                            // day, so End can fall before Begin.
                                             currentProgram.End += new TimeSpan(end_h, end_m, 0);
+                                            // An end past midnight given as early morning hours,
+                                            // e.g. "0100" after a begin of "2300", is on the next day.
+                                            if (currentProgram.End < currentProgram.Begin)
+                                                currentProgram.End = currentProgram.End.AddDays(1);
                                         }
                                         catch (Exception ex)
                                         {

@@ -138,12 +138,11 @@ namespace DorteRa.Core.Radio
                                             case "VEVENT":
                                                 if (currentProgram == null) continue;
                                                 // Only events starting on the requested calendar day
-                                                // are kept; an event outside it stays open, so later
-                                                // properties overwrite it until an in-range END
-                                                // closes it.
+                                                // are kept; an event outside it is discarded.
                                                 if (currentProgram.Begin < date.Date ||
                                                     currentProgram.Begin >= date.AddDays(1).Date)
                                                 {
+                                                    currentProgram = null;
                                                     continue;
                                                 }
                                                 programs.Add(currentProgram);
@@ -167,13 +166,13 @@ namespace DorteRa.Core.Radio
                                             string value = m.Groups[4].Value;
                                             DateTime dt;
                                             // Formats are tried longest first, so the value must
-                                            // have exactly one of these shapes; a trailing Z is
-                                            // not part of any of them.
+                                            // have exactly one of these shapes, apart from a
+                                            // trailing Z that marks UTC.
                                             if (
-                                                !DateTime.TryParseExact(value, "yyyyMMddTHHmmss", null, System.Globalization.DateTimeStyles.None, out dt) &&
-                                                !DateTime.TryParseExact(value, "yyyyMMddTHHmm", null, System.Globalization.DateTimeStyles.None, out dt) &&
-                                                !DateTime.TryParseExact(value, "yyyyMMddTHH", null, System.Globalization.DateTimeStyles.None, out dt) &&
-                                                !DateTime.TryParseExact(value, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out dt))
+                                                !DateTime.TryParseExact(value.TrimEnd('Z'), "yyyyMMddTHHmmss", null, System.Globalization.DateTimeStyles.None, out dt) &&
+                                                !DateTime.TryParseExact(value.TrimEnd('Z'), "yyyyMMddTHHmm", null, System.Globalization.DateTimeStyles.None, out dt) &&
+                                                !DateTime.TryParseExact(value.TrimEnd('Z'), "yyyyMMddTHH", null, System.Globalization.DateTimeStyles.None, out dt) &&
+                                                !DateTime.TryParseExact(value.TrimEnd('Z'), "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out dt))
                                             {
                                                 throw new InvalidOperationException("日付文字列を解析できませんでした。");
                                             }
@@ -213,10 +212,10 @@ namespace DorteRa.Core.Radio
                                             string value = m.Groups[4].Value;
                                             DateTime dt;
                                             if (
-                                                !DateTime.TryParseExact(value, "yyyyMMddTHHmmss", null, System.Globalization.DateTimeStyles.None, out dt) &&
-                                                !DateTime.TryParseExact(value, "yyyyMMddTHHmm", null, System.Globalization.DateTimeStyles.None, out dt) &&
-                                                !DateTime.TryParseExact(value, "yyyyMMddTHH", null, System.Globalization.DateTimeStyles.None, out dt) &&
-                                                !DateTime.TryParseExact(value, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out dt))
+                                                !DateTime.TryParseExact(value.TrimEnd('Z'), "yyyyMMddTHHmmss", null, System.Globalization.DateTimeStyles.None, out dt) &&
+                                                !DateTime.TryParseExact(value.TrimEnd('Z'), "yyyyMMddTHHmm", null, System.Globalization.DateTimeStyles.None, out dt) &&
+                                                !DateTime.TryParseExact(value.TrimEnd('Z'), "yyyyMMddTHH", null, System.Globalization.DateTimeStyles.None, out dt) &&
+                                                !DateTime.TryParseExact(value.TrimEnd('Z'), "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out dt))
                                             {
                                                 throw new InvalidOperationException("日付文字列を解析できませんでした。");
                                             }
