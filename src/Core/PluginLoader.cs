@@ -30,14 +30,13 @@ namespace DorteRa.Core {
             var newPluinTypes       = new List<Type>();
             var hasGuid             = guid != Guid.Empty;
 
-            // GetTypes throws when any type in the assembly cannot be resolved. That case is
-            // treated as "no plugins" for the whole assembly, so one broken dependency hides every
-            // valid type in the same file.
+            // GetTypes throws when any type in the assembly cannot be resolved. The types that did
+            // load are still searched, so one broken dependency hides only the types that need it.
             Type[] types;
             try {
                 types = assembly.GetTypes();
-            } catch(ReflectionTypeLoadException) {
-                return new Type[0];
+            } catch(ReflectionTypeLoadException e) {
+                types = e.Types.Where(t => t != null).ToArray();
             }
 
             foreach(var type in types) {
@@ -122,9 +121,10 @@ namespace DorteRa.Core {
 
             try {
                 // LoadFile loads by exact path into its own load context, so the same file loaded
-                // twice yields separate types. Only BadImageFormatException is caught; a missing
-                // file or a load failure still propagates to the caller.
-                var assembly = Assembly.LoadFile(dllPath);
+                // twice yields separate types. It takes only an absolute path, so a relative one is
+                // made absolute first. Only BadImageFormatException is caught; a missing file or a
+                // load failure still propagates to the caller.
+                var assembly = Assembly.LoadFile(Path.GetFullPath(dllPath));
                 if(assembly != null) {
                     return LoadPluginType(attType, assembly, guid);
                 }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DorteRa.Core;
 using DorteRa.Core.Radio;
@@ -23,8 +24,8 @@ namespace DorteRa.Tests
             var names = new[] { "BeldevelMusicProgramGeterPlugin", "BeldevelProgramGeterPlugin", "NikkanSportsProgramGeterPlugin" };
             Assert.Equal(names, LoadPlugins().Select(p => p.GetType().Name).OrderBy(n => n));
 
-            var folder = Path.GetDirectoryName(typeof(RadioView).Assembly.Location);
-            Assert.Equal(names, PluginLoader<IRadioProgramGeter>.LoadPluginTypeDirectory(typeof(PluginAttribute), folder).Select(t => t.Name).OrderBy(n => n));
+            Environment.CurrentDirectory = Path.GetDirectoryName(typeof(RadioView).Assembly.Location);
+            Assert.Equal(names, PluginLoader<IRadioProgramGeter>.LoadPluginTypeDirectory(typeof(PluginAttribute), ".").Select(t => t.Name).OrderBy(n => n));
 
             var byGuid = PluginLoader<IRadioProgramGeter>.CreatePluginInstance(typeof(RadioView).Assembly, typeof(NikkanSportsProgramGeterPlugin).GUID);
             Assert.IsType<NikkanSportsProgramGeterPlugin>(Assert.Single(byGuid));
@@ -106,7 +107,11 @@ namespace DorteRa.Tests
             using (var failed = new ManualResetEventSlim())
             {
                 watcher.CurrentRadioProgramChanged += (s, e) => { if (watcher.CurrentRadioProgram != null) found.Set(); };
-                watcher.CurrentExceptionChanged += (s, e) => { if (watcher.CurrentException != null) failed.Set(); };
+                // The handler waits on a thread that sets the argument, as a synchronous marshal would.
+                watcher.CurrentExceptionChanged += (s, e) =>
+                {
+                    if (watcher.CurrentException != null && Task.Run(() => watcher.CurrentGeterArg = null).Wait(5000)) failed.Set();
+                };
                 watcher.RadioProgramGeter = new BeldevelProgramGeterPlugin();
                 watcher.CurrentGeterArg = "TBS-RADIO";
 

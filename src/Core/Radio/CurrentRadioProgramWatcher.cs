@@ -110,12 +110,14 @@ namespace DorteRa.Core.Radio
         #region IDisposable ƒƒ“ƒo
 
         /// <summary>
-        /// Stops the refresh timer; results and handlers are left as they are.
+        /// Stops the refresh timer and clears the argument, so a fetch still running arms no new
+        /// timer; results and handlers are left as they are.
         /// </summary>
         public void Dispose()
         {
             lock (_syncObject)
             {
+                _currentGeterArg = null;
                 if (_timer != null)
                 {
                     _timer.Dispose();
@@ -206,6 +208,7 @@ namespace DorteRa.Core.Radio
                 currentException = ex;
             }
 
+            bool changed = false;
             lock (_syncObject)
             {
                 // A result fetched for a reader or argument that has since changed is dropped and
@@ -223,7 +226,7 @@ namespace DorteRa.Core.Radio
                         CurrentException = currentException;
                         NextRadioProgram = nextRadioProgam;
                         NextException = nextException;
-                        CallChanged();
+                        changed = true;
                     }
 
                     DateTime now = DateTime.Now;
@@ -253,6 +256,10 @@ namespace DorteRa.Core.Radio
                         (int)(ts.TotalMilliseconds > 0 ? ts.TotalMilliseconds : 0), -1);
                 }
             }
+
+            // Handlers run after the lock is released, so one that waits on a thread setting the
+            // argument does not deadlock.
+            if (changed) CallChanged();
         }
 
         private void TimerCallback(object state)
