@@ -167,9 +167,8 @@ namespace DorteRa.Core {
         /// </summary>
         protected override void SetItem(int index, T item) {
             // 重複を許可しない設定IndexOfが返ってきたらエラー
-            if(!this.AllowDuplicate && this.IndexOf(item) >= 0) {
-                // IndexOf also finds the item already stored at this index, so with duplicates
-                // off, assigning an element to its own slot throws.
+            if(!this.AllowDuplicate && this.IndexOf(item) >= 0 && this.IndexOf(item) != index) {
+                // The item already stored at this index is not a duplicate of itself.
                 throw new ArgumentException("item");
             }
 

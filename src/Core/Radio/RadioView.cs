@@ -1134,14 +1134,15 @@ namespace DorteRa.Core.Radio
 
         /// <summary>
         /// Every station with a null list gets a new empty list before its fetch is queued, so a
-        /// repeat call does not queue that station again.
+        /// repeat call does not queue that station again. Before the handle exists the lists stay
+        /// null, as the fetched listings are handed over through Invoke; Load fetches them.
         /// </summary>
         private void UpdateStations()
         {
             foreach (var st in this.Stations)
             {
                 var list = _programDictionary[st];
-                if (list == null)
+                if (list == null && this.IsHandleCreated)
                 {
                     _programDictionary[st] = list = new List<RadioProgram>();
                     // The list is stored before the worker starts, and the worker adds to it only
@@ -1276,6 +1277,8 @@ namespace DorteRa.Core.Radio
                 return;
 
             var point = doubleBufferPanel1.AutoScrollPosition;
+            // The getter reads back negative offsets, and the setter takes positive ones.
+            point.X = -point.X;
             // Only the whole-hour part is used, so the scroll snaps to the hour row. An offset of
             // 3 hours 45 minutes scrolls to 3 × ItemHeight.
             point.Y = (date - ViewDateTime).Hours * this.ItemHeight;
@@ -1327,10 +1330,10 @@ namespace DorteRa.Core.Radio
                 true, doc.PrintCount, pcx);
 
 
-            // PrintCount is advanced to the first station of the next page. Printing stops once it
-            // reaches Stations.Count.
+            // PrintCount is advanced to the first visible station of the next page. Printing stops
+            // once it reaches the count of visible stations.
             doc.PrintCount += pcx;
-            e.HasMorePages = doc.PrintCount < this.Stations.Count;
+            e.HasMorePages = doc.PrintCount < this.Stations.Count(s => s.Visible);
         }
 
 
@@ -1357,7 +1360,7 @@ namespace DorteRa.Core.Radio
         #endregion 表示の定数
 
 
-        [DefaultValue(100)]
+        [DefaultValue(80)]
         [Category("RadioView")]
         public int ItemWidth
         {

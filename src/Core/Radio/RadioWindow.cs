@@ -354,6 +354,8 @@ namespace DorteRa.Core.Radio
             {
                 printDialog.Document.Print();
             }
+            printDialog.Document.Dispose();
+            printDialog.Dispose();
         }
 
         /// <summary>
@@ -368,6 +370,8 @@ namespace DorteRa.Core.Radio
             // The preview opens over the window with the same position and size.
             printPreviewDialog.Bounds = this.Bounds;
             printPreviewDialog.ShowDialog( this );
+            printPreviewDialog.Document.Dispose();
+            printPreviewDialog.Dispose();
         }
 
         /// <summary>
@@ -405,9 +409,8 @@ namespace DorteRa.Core.Radio
                 toolStripMenuItem_TitleCopy.Enabled = !string.IsNullOrEmpty( radioView1.SelectedItem.Title );
                 toolStripMenuItem_PersonalityCopy.Enabled = !string.IsNullOrEmpty( radioView1.SelectedItem.Personality );
                 toolStripMenuItem_CommentCopy.Enabled = !string.IsNullOrEmpty( radioView1.SelectedItem.Comment );
-                // Enabled if either field has text, yet the click handler copies nothing when only
-                // the personality is set.
-                toolStripMenuItem_TitlePersonalityCopy.Enabled = ( !string.IsNullOrEmpty( radioView1.SelectedItem.Title ) || !string.IsNullOrEmpty( radioView1.SelectedItem.Personality ) );
+                // The click handler copies the title, with the personality if there is one.
+                toolStripMenuItem_TitlePersonalityCopy.Enabled = !string.IsNullOrEmpty( radioView1.SelectedItem.Title );
                 toolStripMenuItem_GenreCopy.Enabled = !string.IsNullOrEmpty( radioView1.SelectedItem.Genre );
             }
             else
