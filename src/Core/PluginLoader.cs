@@ -331,7 +331,7 @@ namespace DorteRa.Core {
             try {
                 // A file that is not a managed assembly yields an empty array, so a directory scan
                 // skips native DLLs instead of failing.
-                var assembly = Assembly.LoadFile(dllPath);
+                var assembly = Assembly.LoadFile(Path.GetFullPath(dllPath));
                 if(assembly != null) {
                     return CreatePluginInstance(attType, assembly, guid);
                 }
@@ -364,7 +364,7 @@ namespace DorteRa.Core {
             }
 
             try {
-                var assembly = Assembly.LoadFile(dllPath);
+                var assembly = Assembly.LoadFile(Path.GetFullPath(dllPath));
                 if(assembly != null) {
                     return CreatePluginInstance(assembly, guid);
                 }
