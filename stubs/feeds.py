@@ -9,7 +9,8 @@ so each request line holds the service's absolute URL. DATA.json is read afresh 
   {"onair":    {"<id>":   [{"title", "artist", "url", "begin": "yyyy-MM-dd HH:mm:ss", "end"}]},
    "programs": {"<id>":   [{"title", "comment", "url", "dow", "begin": "HHMM", "end": "HHMM", "ymd"?}]},
    "nikkan":   {"<code>": [{"title", "url", "begin": "yyyy-MM-dd HH:mm:ss", "end", "utc"?}]}}
-Times are Japan time; a Nikkan Sports program with "utc": true is sent in UTC form (a trailing Z). A station the data does not hold answers 404.
+Times are Japan time; a Nikkan Sports program with "utc": true is sent in UTC form (a trailing Z).
+A station the data does not hold answers 404.
 """
 import html
 import json
