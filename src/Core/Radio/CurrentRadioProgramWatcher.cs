@@ -132,9 +132,7 @@ namespace DorteRa.Core.Radio
 
         private void UpdateCurrentRadioProgram()
         {
-            object syncObj = _syncObject;
-
-            lock (syncObj)
+            lock (_syncObject)
             {
                 // Old results are cleared and announced before the new fetch, so listeners never
                 // show a program from a previous station.
@@ -183,7 +181,7 @@ namespace DorteRa.Core.Radio
 
             RadioProgram currentRadioProgram = null;
             RadioProgramGeterException currentException = null;
-            RadioProgram nextRadioProgam = null;
+            RadioProgram nextRadioProgram = null;
             RadioProgramGeterException nextException = null;
 
             try
@@ -195,7 +193,7 @@ namespace DorteRa.Core.Radio
                 {
                     try
                     {
-                        nextRadioProgam = radioProgramGeter.GetProgram(currentGeterArg, currentRadioProgram.End);
+                        nextRadioProgram = radioProgramGeter.GetProgram(currentGeterArg, currentRadioProgram.End);
                     }
                     catch (RadioProgramGeterException ex)
                     {
@@ -219,12 +217,12 @@ namespace DorteRa.Core.Radio
                     // a change.
                     if (CurrentRadioProgram != currentRadioProgram ||
                         CurrentException != currentException ||
-                        NextRadioProgram != nextRadioProgam ||
+                        NextRadioProgram != nextRadioProgram ||
                         NextException != nextException)
                     {
                         CurrentRadioProgram = currentRadioProgram;
                         CurrentException = currentException;
-                        NextRadioProgram = nextRadioProgam;
+                        NextRadioProgram = nextRadioProgram;
                         NextException = nextException;
                         changed = true;
                     }
