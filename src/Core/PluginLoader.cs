@@ -27,7 +27,7 @@ namespace DorteRa.Core {
             // type built against another copy of the contract assembly still passes this filter,
             // but the later "as TPlugin" cast then drops it silently.
             var targetInterfaceName = typeof(TPlugin).FullName;
-            var newPluinTypes       = new List<Type>();
+            var newPluginTypes      = new List<Type>();
             var hasGuid             = guid != Guid.Empty;
 
             // GetTypes throws when any type in the assembly cannot be resolved. The types that did
@@ -70,10 +70,10 @@ namespace DorteRa.Core {
                     if(customAttributes.Length == 0) { continue; }
                 }
 
-                newPluinTypes.Add(type);
-            };
+                newPluginTypes.Add(type);
+            }
 
-            return newPluinTypes.ToArray();
+            return newPluginTypes.ToArray();
         }
 
         /// <summary>
@@ -245,10 +245,9 @@ namespace DorteRa.Core {
 
                 try {
                     // プラグインを作る
-                    var newObj = constructorInfo.Invoke(new object[0]);
                     // A candidate whose object does not cast to TPlugin is skipped without error;
                     // see the name-based interface match above.
-                    var plugin = newObj as TPlugin;
+                    var plugin = constructorInfo.Invoke(new object[0]) as TPlugin;
                     if(plugin != null) {
                         pluginList.Add(plugin);
                     }
