@@ -313,8 +313,7 @@ namespace DorteRa.Core.Radio
                     g.DrawRectangle(Pens.Black, rect);
                     // Hour labels wrap past midnight. With ViewBeginHour 5, row 19 is labelled 0.
                     int t = (i + this.ViewBeginHour) % 24;
-                    var bd = stationt;
-                    g.DrawString(t.ToString(), this.Font, bd, rect, format);
+                    g.DrawString(t.ToString(), this.Font, stationt, rect, format);
                 }
 
                 #endregion TimeBar
@@ -714,15 +713,15 @@ namespace DorteRa.Core.Radio
                         this.Stations.Count - index;
                 // When printing, the panel output is shifted right by the time bar, so the lines
                 // start there.
-                int e = (printer ? this.TimeBarWidth : 0);
-                int f = (this.ItemWidth * c);
+                int lineLeft = (printer ? this.TimeBarWidth : 0);
+                int lineWidth = (this.ItemWidth * c);
 
                 using (Pen pen = new Pen(Color.FromArgb(128, Color.LightGray)))
                 {
                     for (int s = 0; s != this.ViewHour; s++)
                     {
                         int y = vOffset + s * this.ItemHeight;
-                        g.DrawLine(pen, new Point(e, y), new Point(e + f, y));
+                        g.DrawLine(pen, new Point(lineLeft, y), new Point(lineLeft + lineWidth, y));
                     }
                 }
 
@@ -734,7 +733,7 @@ namespace DorteRa.Core.Radio
                         // This red line marks the current time, placed with the same hour scale as
                         // the programmes.
                         s += (int)(this.ItemHeight * ((DateTime.Now - ViewDateTime).TotalMinutes / 60));
-                        g.DrawLine(pen, new Point(e, s), new Point(e + f, s));
+                        g.DrawLine(pen, new Point(lineLeft, s), new Point(lineLeft + lineWidth, s));
                     }
                 }
 
@@ -990,11 +989,8 @@ namespace DorteRa.Core.Radio
                 if (this.MouseSchedule != md ||
                    this.MouseItem != mi)
                 {
-                    string mitip = null;
-                    string mdtip = null;
-
-                    mdtip = MouseScheduleToolTipText(md);
-                    mitip = MouseProgramToolTipText(mi, st);
+                    string mdtip = MouseScheduleToolTipText(md);
+                    string mitip = MouseProgramToolTipText(mi, st);
 
                     // The schedule text takes precedence over the programme text.
                     var tip = !string.IsNullOrEmpty(mdtip) ? mdtip : mitip;
@@ -1090,11 +1086,10 @@ namespace DorteRa.Core.Radio
         private bool IsShowProgram(RadioProgram p)
         {
             var v0 = this.ViewDateTime;
-            var v1 = this.ViewDateTime;
-            var v2 = v1.AddHours(this.ViewHour);
+            var v1 = v0.AddHours(this.ViewHour);
             var p0 = p.Begin;
             var p1 = p.End;
-            if (v0 <= p0 && v2 >= p1)
+            if (v0 <= p0 && v1 >= p1)
             {
                 return true;
             }
@@ -1102,7 +1097,7 @@ namespace DorteRa.Core.Radio
             {
                 return true;
             }
-            else if (v2 > p0 && v2 < p1)
+            else if (v1 > p0 && v1 < p1)
             {
                 return true;
             }
@@ -1200,8 +1195,7 @@ namespace DorteRa.Core.Radio
 
         private void GetRadioProgram(string arg, DateTime date, List<RadioProgram> list, IRadioProgramGeter geter)
         {
-            MethodInvoker itemadd = null;
-            var items = default(RadioProgram[]);
+            RadioProgram[] items;
             try
             {
                 items = geter.GetPrograms(arg, date);
@@ -1224,14 +1218,11 @@ namespace DorteRa.Core.Radio
 
             try
             {
-                if (itemadd == null)
+                MethodInvoker itemadd = delegate
                 {
-                    itemadd = delegate
-                    {
-                        list.AddRange(items);
-                        this.UpdateView();
-                    };
-                }
+                    list.AddRange(items);
+                    this.UpdateView();
+                };
 
                 // Invoke blocks this worker until the UI thread has appended the items.
                 this.Invoke(itemadd);
@@ -2135,7 +2126,7 @@ namespace DorteRa.Core.Radio
                 this.Visible = visible;
             }
 
-            internal RadioStation(string title, RadioView .RadioMode mode, decimal freq, string beldevelID, int nikkanID) : this(title, mode, freq)
+            internal RadioStation(string title, RadioMode mode, decimal freq, string beldevelID, int nikkanID) : this(title, mode, freq)
             {
                 // Each getter type gets its own station identifier. The numeric one is zero-padded
                 // to four digits, so 54 is stored as "0054".
