@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using System.Data.SQLite;
 using System.Windows.Forms;
 using System.ComponentModel;
 
@@ -648,8 +647,7 @@ namespace DorteRa.Core.Radio
             // does nothing, since options are stored per source.
             if( geter != null && station != null )
             {
-                String option = null;
-                option = station.Option[geter];
+                String option = station.Option[geter];
                 if( DialogResult.OK == geter.EditRadioStation( this, ref option ) )
                 {
                     // An empty or null result removes the entry for this source instead of storing
