@@ -95,8 +95,7 @@ namespace DorteRa.Core.Radio
 
                             string tzId = null;
                             string all = reader.ReadToEnd();
-                            Regex r = _nikkanRegex;
-                            foreach (Match m in r.Matches(all))
+                            foreach (Match m in _nikkanRegex.Matches(all))
                             {
                                 string key = m.Groups[1].Value;
                                 switch (key)
