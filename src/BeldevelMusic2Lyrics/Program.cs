@@ -174,10 +174,10 @@ namespace BeldevelMusic2Lyrics
 						case "-freq":
 							try{
 								int freq = int.Parse(args[++i]);
-								DorteRa.Core.Radio.BeldevelMusicProgramGeter mmpGeter = new DorteRa.Core.Radio.BeldevelMusicProgramGeter();
+								DorteRa.Core.Radio.BeldevelMusicProgramGeter geter = new DorteRa.Core.Radio.BeldevelMusicProgramGeter();
 								// The frequency is taken in Hz as an integer, e.g. 954000 for 954
 								// kHz as listed in the help text.
-								stationID = mmpGeter.FreqToArg(freq);
+								stationID = geter.FreqToArg(freq);
 							}catch(OverflowException e){
 								Console.WriteLine("freqオプションの表記が不正です。\r\n{0}", e.Message);
 								return;
